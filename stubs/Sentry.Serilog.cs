@@ -1,7 +1,6 @@
 // Stand-in for Sentry.Serilog, which no registry serves: a Serilog sink that hands each event on to
 // the Sentry SDK.
 using System;
-using Sentry;
 using Sentry.Serilog;
 using Serilog.Configuration;
 using Serilog.Core;
