@@ -117,7 +117,7 @@ public class EntryPointTests : ILog, IOperationService, INotificationService
         Assert.Equal(new[]
         {
             "Warn: Verbose", "Warn: Debug", "Info: Information", "Warn: Warning",
-            "Error: Error (InvalidOperationException)", "Warn: Fatal", "Error: no exception"
+            "Error: Error (InvalidOperationException)", "Error: Fatal (InvalidOperationException)", "Error: no exception"
         }, tillLog);
     }
 }

@@ -6,8 +6,8 @@ using Serilog.Events;
 namespace Plugin.LogEventSinks
 {
     /// <summary>
-    /// Maps Serilog levels onto the till log's Error, Info and Warn. Verbose, Debug, Warning and
-    /// Fatal all go to Warn, and an exception on any level other than Error is dropped.
+    /// Maps Serilog levels onto the till log's Error, Info and Warn. Error and Fatal go to Error,
+    /// Verbose, Debug and Warning go to Warn, and an exception on a level below Error is dropped.
     /// </summary>
     public class IikoSink : ILogEventSink
     {
@@ -21,13 +21,13 @@ namespace Plugin.LogEventSinks
         public void Emit(LogEvent logEvent)
         {
             var message = logEvent.RenderMessage(_formatProvider);
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != null)
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
             {
                 PluginContext.Log.Error(message, logEvent.Exception);
                 return;
             }
 
-            if (logEvent.Level == LogEventLevel.Error)
+            if (logEvent.Level >= LogEventLevel.Error)
             {
                 PluginContext.Log.Error(message);
                 return;
