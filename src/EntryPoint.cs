@@ -60,26 +60,26 @@ namespace Plugin
                     Consts.ElkUrl,
                     queueLimitBytes: null
                 )
-                .WriteTo.Sentry(item =>
+                .WriteTo.Sentry(options =>
                 {
-                    item.Dsn = Consts.SentryDsn;
+                    options.Dsn = Consts.SentryDsn;
                     // Allows personal data to be attached to error-tracker events.
-                    item.SendDefaultPii = true;
-                    item.StackTraceMode = Sentry.StackTraceMode.Enhanced;
-                    item.MaxBreadcrumbs = 100;
-                    item.Environment = Consts.ReleaseType;
-                    item.Release = Consts.ReleaseVersion;
+                    options.SendDefaultPii = true;
+                    options.StackTraceMode = Sentry.StackTraceMode.Enhanced;
+                    options.MaxBreadcrumbs = 100;
+                    options.Environment = Consts.ReleaseType;
+                    options.Release = Consts.ReleaseVersion;
                     // Information and above become breadcrumbs; only Warning and above are sent as
                     // events.
-                    item.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Information;
-                    item.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
-                    item.DefaultTags.Add("ProjectName", Consts.ProjectName);
-                    item.DefaultTags.Add("SourceName", Consts.SourceName);
-                    item.DefaultTags.Add("ReleaseVersion", Consts.ReleaseVersion);
-                    item.DefaultTags.Add("ReleaseType", Consts.ReleaseType);
+                    options.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Information;
+                    options.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
+                    options.DefaultTags.Add("ProjectName", Consts.ProjectName);
+                    options.DefaultTags.Add("SourceName", Consts.SourceName);
+                    options.DefaultTags.Add("ReleaseVersion", Consts.ReleaseVersion);
+                    options.DefaultTags.Add("ReleaseType", Consts.ReleaseType);
                     // Reads terminal and restaurant from the host while the logger is being built,
                     // so the host API must be reachable at this point.
-                    AddIikoTags(item);
+                    AddIikoTags(options);
                 })
                 .WriteTo.IikoSink()
                 .CreateLogger();
@@ -89,15 +89,15 @@ namespace Plugin
         /// DefaultTags.Add throws on a duplicate key, so these tag names must differ from the ones
         /// added above.
         /// </summary>
-        private static void AddIikoTags(Sentry.Serilog.SentrySerilogOptions item)
+        private static void AddIikoTags(Sentry.Serilog.SentrySerilogOptions options)
         {
             var terminal = PluginContext.Operations.GetHostTerminal();
-            item.DefaultTags.Add("TerminalId", terminal.Id.ToString());
-            item.DefaultTags.Add("TerminalName", terminal.Name);
+            options.DefaultTags.Add("TerminalId", terminal.Id.ToString());
+            options.DefaultTags.Add("TerminalName", terminal.Name);
 
             var restaurant = PluginContext.Operations.GetHostRestaurant();
-            item.DefaultTags.Add("RestaurantName", restaurant.Name);
-            item.DefaultTags.Add("DepartmentCode", restaurant.DepartmentCode);
+            options.DefaultTags.Add("RestaurantName", restaurant.Name);
+            options.DefaultTags.Add("DepartmentCode", restaurant.DepartmentCode);
         }
 
         public void Dispose()
